@@ -1,6 +1,6 @@
 using Seltezo.DataFunction.Context;
 using Seltezo.DataFunction.Models;
-using Spotfire.Dxp.Application.Extension.AddIn;
+using static Spotfire.Dxp.Application.Extension.AddIn;
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -283,7 +283,7 @@ namespace Seltezo.DataFunction.Views
         private void OnSelectLibraryPathClick(object sender, EventArgs e)
         {
             // The picker always browses the "spotfire" provider and shows folders only.
-            var view = new ProviderFunctionsView("spotfire", null, isReducedView: true, isFolderSelectionOnly: true);
+            var view = new ProviderFunctionsView("spotfire", null, p_showFolderOnly: true, p_showEditor: false);
             // A Spotfire picker model is linked to this editor's provider model.
             var spotModel = view.Presenter.ProviderModel as SpotfireProviderModel;
             if (spotModel != null)

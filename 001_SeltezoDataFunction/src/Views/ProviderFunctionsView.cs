@@ -6,6 +6,7 @@ using Seltezo.DataFunction.Context;
 using Seltezo.DataFunction.Models;
 using Seltezo.DataFunction.Presenters;
 using log4net;
+using ApplicationContext = Seltezo.DataFunction.Context.ApplicationContext;
 
 namespace Seltezo.DataFunction.Views
 {

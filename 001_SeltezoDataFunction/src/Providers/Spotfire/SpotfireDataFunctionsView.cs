@@ -36,9 +36,9 @@ namespace Seltezo.DataFunction.Providers.Spotfire
 
 		protected override void OnCatalogChanged()
 		{
-			// Only ByProvider uses the base layout. Every other mode rebuilds the tree from the
-			// function paths.
-			if (DisplayMode.ByProvider == CatalogDisplayMode)
+			// ByLibraryPath uses the base layout, the library tree. ByProviderPath rebuilds the tree
+			// from the function paths.
+			if (DisplayMode.ByLibraryPath == CatalogDisplayMode)
 			{
 				base.OnCatalogChanged();
 			}
