@@ -8,19 +8,19 @@ using Xunit;
 
 namespace Seltezo.Tests
 {
-    [Collection("server")]
+    [Collection("host")]
     public class KnimeClientTests
     {
-        private readonly ServerFixture _server;
+        private readonly HostFixture _server;
 
-        public KnimeClientTests(ServerFixture p_server)
+        public KnimeClientTests(HostFixture p_server)
         {
             _server = p_server;
         }
 
-        private KnimeClient Client(string p_password = ServerFixture.Password)
+        private KnimeClient Client(string p_password = HostFixture.Password)
         {
-            return new KnimeClient(_server.Url, ServerFixture.User, p_password);
+            return new KnimeClient(_server.Url, HostFixture.User, p_password);
         }
 
         [Fact]
@@ -41,7 +41,7 @@ namespace Seltezo.Tests
         public void ValidateWithABlankSettingIsFalseAndSendsNothing()
         {
             // An unreachable address would make a login attempt throw or time out.
-            var client = new KnimeClient("http://127.0.0.1:1", ServerFixture.User, " ");
+            var client = new KnimeClient("http://127.0.0.1:1", HostFixture.User, " ");
             Assert.False(client.Validate());
             Assert.Null(client.GetWorkflows());
         }

@@ -13,6 +13,7 @@ using System.Net.Http;
 
 namespace Seltezo.DataFunction.Providers.Knime
 {
+    using Spotfire = global::Spotfire;
     /// <summary>
 	/// Data Function implementation for Knime
 	/// </summary>
@@ -109,8 +110,8 @@ namespace Seltezo.DataFunction.Providers.Knime
                     }
                 }
             }
-            // Settings throws if the definition has no "Path" entry.
-            var path = invocation.DataFunctionDefinition.Settings["Path"];
+            // Settings throws if the definition has no "path" entry.
+            var path = invocation.DataFunctionDefinition.Settings["path"];
             var jobId = string.Empty;
             Logger.Debug("Creating job for " + path);
             jobId = _innerModel.CreateJobAndGetId(path);
@@ -139,7 +140,7 @@ namespace Seltezo.DataFunction.Providers.Knime
                         DataRowReader dataReader;
                         if (invocation.TryGetInput(inputParam.Name, out dataReader))
                         {
-                            if (inputParam.ParameterType == ParameterType.DataTable)
+                            if (inputParam.ParameterType == ParameterType.Table)
                             {
                                 // GetTempFileName creates an empty .tmp file; the .sbdf name is a
                                 // different path, so that .tmp file is left behind and only the
@@ -155,7 +156,7 @@ namespace Seltezo.DataFunction.Providers.Knime
                                 content.Add(new StreamContent(File.OpenRead(inputFileName)), inputParam.Name);
                                 parameterAdded = true;
                             }
-                            if (inputParam.ParameterType == ParameterType.List)
+                            if (inputParam.ParameterType == ParameterType.Column)
                             {
                                 var valueList = string.Empty;
                                 // Only the first column is read; each row ends with the two
@@ -182,7 +183,7 @@ namespace Seltezo.DataFunction.Providers.Knime
                                     parameterAdded = true;
                                 }
                             }
-                            if (inputParam.ParameterType == ParameterType.SimpleValue)
+                            if (inputParam.ParameterType == ParameterType.Value)
                             {
                                 var value = string.Empty;
                                 // All rows are concatenated with no separator, so a value of 4
@@ -218,7 +219,7 @@ namespace Seltezo.DataFunction.Providers.Knime
                     var resultReaderFactory = Context.ApplicationContext.Context.GetProviderExportedValue<ResultRowReaderFactory>(ProviderName);
                     foreach (OutputParameter outputParam in invocation.DataFunctionDefinition.OutputParameters)
                     {
-                        if (outputParam.ParameterType == ParameterType.DataTable)
+                        if (outputParam.ParameterType == ParameterType.Table)
                         {
                             // Table outputs are downloaded as SBDF by output name from this job,
                             // then read through a Spotfire data source.

@@ -5,7 +5,6 @@ using Spotfire.Dxp.Application.Layout;
 using Spotfire.Dxp.Framework.Preferences;
 using Newtonsoft.Json;
 using Seltezo.DataFunction.Context;
-using Seltezo.DataFunction.State;
 using Seltezo.DataFunction.Views;
 using System.Windows.Forms;
 using System.ComponentModel.Composition;

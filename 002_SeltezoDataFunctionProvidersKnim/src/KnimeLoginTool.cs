@@ -4,6 +4,7 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Windows.Forms;
 using Seltezo.DataFunction.Context;
+using ApplicationContext = Seltezo.DataFunction.Context.ApplicationContext;
 using Seltezo.DataFunction.License;
 using Seltezo.DataFunction.Models;
 using Seltezo.DataFunction.Preferences;

@@ -6,6 +6,7 @@ using Seltezo.DataFunction.Models;
 using Seltezo.DataFunction.Preferences;
 using Seltezo.DataFunction.Presenters;
 using Seltezo.DataFunction.Context;
+using ApplicationContext = Seltezo.DataFunction.Context.ApplicationContext;
 
 namespace Seltezo.DataFunction.Providers.Knime
 {
@@ -30,6 +31,7 @@ namespace Seltezo.DataFunction.Providers.Knime
         public KnimeProviderViewPresenter([Import("knime", typeof(BaseProviderModel))]KnimeProviderModel p_providerModel) : base(p_providerModel, "knime")
         {
             var providerPreferences = ApplicationContext.Context.GetProviderPreference<KnimeProviderPreferences>("knime");
+            InnerProviderModel.Initialize(ApplicationContext.Context.GetGeneralPreferences<KnimeProviderGeneralPreferences>("knime").DefaultLibraryPath);
 
             InnerProviderModel.ServerUrl = providerPreferences.BaseUrlServer;
             InnerProviderModel.Username = providerPreferences.Username;

@@ -46,7 +46,7 @@ namespace Seltezo.DataFunction.Addin
         {
             try
             {
-                return Assembly.LoadFile(Path.GetDirectoryName(typeof (DataFunctionsAddin).Assembly.Location) + "\\" + new AssemblyName(p_args.Name).Name + ".dll");	
+                return Assembly.LoadFile(Path.GetDirectoryName(typeof (DataFunctionsAddin).Assembly.Location) + Path.DirectorySeparatorChar + new AssemblyName(p_args.Name).Name + ".dll");	
             }
             catch (Exception) {
                 // Avoid listing all the helper assemblys in the AddIn.Dependencies manifest element; will solve most assembly resolution issues

@@ -65,7 +65,7 @@ namespace Seltezo.DataFunction.Context
                 {
                     // The assembly is loaded from this plug-in's own folder, so "Foo" resolves to
                     // "<plug-in dir>\Foo.dll"; a missing file throws and aborts Init.
-                    catalog.Catalogs.Add(new AssemblyCatalog(Assembly.LoadFile(Path.GetDirectoryName(typeof (ApplicationContext).Assembly.Location) + "\\" + providerCatalog.AssemblyName+".dll")));
+                    catalog.Catalogs.Add(new AssemblyCatalog(Assembly.LoadFile(Path.GetDirectoryName(typeof (ApplicationContext).Assembly.Location) + Path.DirectorySeparatorChar + providerCatalog.AssemblyName+".dll")));
                 }
             }
 
