@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using Seltezo.DataFunction.Addin;
 using Seltezo.DataFunction.Context;
+using ApplicationContext = Seltezo.DataFunction.Context.ApplicationContext;
 using Seltezo.DataFunction.DataFunctionExecutors;
 using Seltezo.DataFunction.Knime.Analyst;
 using Seltezo.DataFunction.Presenters;
@@ -9,7 +10,7 @@ using Seltezo.DataFunction.TypeIdentifiers;
 using Seltezo.DataFunction.Views;
 using Spotfire.Dxp.Application;
 using Spotfire.Dxp.Application.Extension;
-using Spotfire.Dxp.Application.Extension.AddIn;
+using static Spotfire.Dxp.Application.Extension.AddIn;
 using log4net;
 
 namespace Seltezo.DataFunction.Knime.Analyst

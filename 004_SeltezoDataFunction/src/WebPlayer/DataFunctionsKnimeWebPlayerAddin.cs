@@ -6,7 +6,7 @@ using Seltezo.DataFunction.TypeIdentifiers;
 using Seltezo.DataFunction.Knime.WebPlayer.Views;
 using log4net;
 using Spotfire.Dxp.Application;
-using Spotfire.Dxp.Application.Extension.AddIn;
+using static Spotfire.Dxp.Application.Extension.AddIn;
 using Spotfire.Dxp.Web.Forms;
 
 namespace Seltezo.DataFunction.WebPlayer
