@@ -27,13 +27,6 @@ namespace Seltezo.Tests
             _host = p_host;
         }
 
-        private static void StoreCredentials(string p_password)
-        {
-            var preferences = ApplicationContext.Context.GetProviderPreference<KnimeProviderPreferences>("knime");
-            preferences.Username = HostFixture.User;
-            preferences.Password = new KnimeProviderModel { Password = p_password }.EncryptedPassword;
-        }
-
         private static DataFunctionsAdministrationView OpenWindow()
         {
             var view = new DataFunctionsAdministrationView(new DataFunctionsAdministrationPresenter("knime"));
@@ -67,7 +60,7 @@ namespace Seltezo.Tests
         [Fact]
         public void TheWindowShowsTheConnectionAndLogsInThroughTheDialog()
         {
-            StoreCredentials(string.Empty);
+            HostFixture.StoreCredentials(HostFixture.User, string.Empty);
             using (DataFunctionsAdministrationView view = OpenWindow())
             {
                 Assert.Equal("Not Connected to Knime", view.tslInfo.Text);
@@ -86,7 +79,7 @@ namespace Seltezo.Tests
         [Fact]
         public void ANewWorkflowChosenAndSavedLandsInTheLibraryAndShowsByLibraryAndByProviderPath()
         {
-            StoreCredentials(HostFixture.Password);
+            HostFixture.StoreCredentials(HostFixture.User, HostFixture.Password);
             using (DataFunctionsAdministrationView view = OpenWindow())
             {
                 // New browses the server's workflows: open the folder, select a workflow, save it
@@ -125,7 +118,7 @@ namespace Seltezo.Tests
         [Fact]
         public void EditChangesAllowCacheOnlyAndDeleteAsksFirst()
         {
-            StoreCredentials(HostFixture.Password);
+            HostFixture.StoreCredentials(HostFixture.User, HostFixture.Password);
             using (DataFunctionsAdministrationView view = OpenWindow())
             {
                 SaveWorkflow(new DataFunctionsAdministrationPresenter("knime"), "/Examples/Failing");

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using Knime.Server.Stub;
 using Seltezo.DataFunction.Configuration;
 using Seltezo.DataFunction.Context;
+using Seltezo.DataFunction.Providers.Knime;
 using Spotfire.Dxp.Application;
 using Xunit;
 using ApplicationContext = Seltezo.DataFunction.Context.ApplicationContext;
@@ -64,6 +65,16 @@ namespace Seltezo.Tests
         public SeltezoDataFunctionConfiguration Configuration { get; }
 
         public AnalysisApplication Application { get; }
+
+        /// <summary>
+        /// Stores credentials in the preferences as the login tool does, the password encrypted.
+        /// </summary>
+        public static void StoreCredentials(string p_username, string p_password)
+        {
+            var preferences = ApplicationContext.Context.GetProviderPreference<KnimeProviderPreferences>("knime");
+            preferences.Username = p_username;
+            preferences.Password = new KnimeProviderModel { Password = p_password }.EncryptedPassword;
+        }
 
         public void Dispose()
         {

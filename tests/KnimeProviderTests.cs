@@ -35,16 +35,6 @@ namespace Seltezo.Tests
             return new KnimeProviderModel(_host.Url, HostFixture.User, HostFixture.Password);
         }
 
-        /// <summary>
-        /// Stores credentials in the preferences as the login tool does, the password encrypted.
-        /// </summary>
-        private void StoreCredentials(string p_username, string p_password)
-        {
-            var preferences = ApplicationContext.Context.GetProviderPreference<KnimeProviderPreferences>("knime");
-            preferences.Username = p_username;
-            preferences.Password = new KnimeProviderModel { Password = p_password }.EncryptedPassword;
-        }
-
         [Fact]
         public void LoadsTheCatalogOfTheRootAndOfAFolder()
         {
@@ -107,19 +97,19 @@ namespace Seltezo.Tests
         [Fact]
         public void ThePresenterLogsInWithTheStoredCredentials()
         {
-            StoreCredentials(HostFixture.User, HostFixture.Password);
+            HostFixture.StoreCredentials(HostFixture.User, HostFixture.Password);
             var presenter = ApplicationContext.Context.GetProviderExportedValue<ProviderViewPresenter>("knime");
             Assert.True(presenter.IsAuthenticated);
             Assert.Equal("/Knime Data Functions", presenter.ProviderModel.DefaultLibraryPath);
 
-            StoreCredentials(HostFixture.User, "wrong");
+            HostFixture.StoreCredentials(HostFixture.User, "wrong");
             Assert.False(ApplicationContext.Context.GetProviderExportedValue<ProviderViewPresenter>("knime").IsAuthenticated);
         }
 
         [Fact]
         public void TheLoginFormStoresTheCredentialsItLoggedInWith()
         {
-            StoreCredentials(string.Empty, string.Empty);
+            HostFixture.StoreCredentials(string.Empty, string.Empty);
             var model = new KnimeProviderModel { ServerUrl = _host.Url };
             using (var form = new KnimeLoginForm(model))
             {
@@ -176,7 +166,7 @@ namespace Seltezo.Tests
         [Fact]
         public void TheExecutorRefusesWithoutALicenceAndCreatesNoJob()
         {
-            StoreCredentials(HostFixture.User, HostFixture.Password);
+            HostFixture.StoreCredentials(HostFixture.User, HostFixture.Password);
             var typeIdentifier = TypeIdentifiersFactory.GetProviderDataFunctionTypeIdentifier("knime");
             _host.Application.DataFunctionExecutors[typeIdentifier] = ApplicationContext.Context.GetProviderExportedValue<BaseProviderDataFunctionExecutor>("knime");
             var builder = new DataFunctionDefinitionBuilder("Scoring", typeIdentifier);
@@ -191,7 +181,7 @@ namespace Seltezo.Tests
         [Fact]
         public void TheLoginPanelReadsLogsInAndHides()
         {
-            StoreCredentials("someone", string.Empty);
+            HostFixture.StoreCredentials("someone", string.Empty);
             var presenter = new KnimeLoginPanelFactory().Create(_host.Application);
             presenter.Visible = true;
             var view = new KnimeLoginPanelView(presenter);
