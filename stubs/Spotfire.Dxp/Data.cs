@@ -37,11 +37,6 @@ namespace Spotfire.Dxp.Data
         /// The value, or null when the value is not valid.
         /// </summary>
         public object ValidValue { get; }
-
-        public bool IsValid
-        {
-            get { return ValidValue != null; }
-        }
     }
 
     public abstract class DataValueCursor
@@ -83,7 +78,7 @@ namespace Spotfire.Dxp.Data
     /// <summary>
     /// Reads rows one at a time: each column's cursor holds the current row's value.
     /// </summary>
-    public abstract class DataRowReader : IDisposable
+    public abstract class DataRowReader
     {
         private IList<DataRowReaderColumn> _columns;
 
@@ -97,20 +92,9 @@ namespace Spotfire.Dxp.Data
             return MoveNextCore();
         }
 
-        public void Reset()
-        {
-            ResetCore();
-        }
-
-        public void Dispose()
-        {
-        }
-
         protected abstract IEnumerable<DataRowReaderColumn> GetColumnsCore();
 
         protected abstract bool MoveNextCore();
-
-        protected abstract void ResetCore();
     }
 
     /// <summary>
@@ -152,11 +136,6 @@ namespace Spotfire.Dxp.Data
                 _cursors[i].IsCurrentValueValid = Rows[_row][i] != null;
             }
             return true;
-        }
-
-        protected override void ResetCore()
-        {
-            _row = -1;
         }
     }
 

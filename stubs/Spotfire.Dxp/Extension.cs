@@ -156,25 +156,13 @@ namespace Spotfire.Dxp.Application.Extension
         protected CustomTool(string p_menuText, LicensedFunction p_licensedFunction)
         {
             MenuText = p_menuText;
-            LicensedFunction = p_licensedFunction;
         }
 
         public string MenuText { get; }
-        public LicensedFunction LicensedFunction { get; }
 
         public bool IsEnabled(T p_context)
         {
             return IsEnabledCore(p_context);
-        }
-
-        public bool IsVisible(T p_context)
-        {
-            return IsVisibleCore(p_context);
-        }
-
-        public bool SupportsPrompting
-        {
-            get { return GetSupportsPromptingCore(); }
         }
 
         /// <summary>
@@ -340,18 +328,7 @@ namespace Spotfire.Dxp.Application.Extension
     {
         protected CustomPanelFactory(CustomTypeIdentifier p_typeIdentifier, Bitmap p_image, DockingPlacement p_placement, PanelState p_state, LicensedFunction p_licensedFunction)
         {
-            TypeIdentifier = p_typeIdentifier;
-            Image = p_image;
-            Placement = p_placement;
-            State = p_state;
-            LicensedFunction = p_licensedFunction;
         }
-
-        public CustomTypeIdentifier TypeIdentifier { get; }
-        public Bitmap Image { get; }
-        public DockingPlacement Placement { get; }
-        public PanelState State { get; }
-        public LicensedFunction LicensedFunction { get; }
 
         /// <summary>
         /// Host side: creates a panel.

@@ -78,11 +78,6 @@ namespace Spotfire.Dxp.Framework.DocumentModel
         public string Name { get; }
         public string DisplayName { get; }
         public string Description { get; }
-
-        public override string ToString()
-        {
-            return Name;
-        }
     }
 }
 

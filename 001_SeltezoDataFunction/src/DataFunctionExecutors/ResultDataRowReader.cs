@@ -37,10 +37,5 @@ namespace Seltezo.DataFunction.DataFunctionExecutors
             _cursor.IsCurrentValueValid = _values[_index] != null;
             return true;
         }
-
-        protected override void ResetCore()
-        {
-            _index = -1;
-        }
     }
 }
