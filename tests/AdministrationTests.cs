@@ -34,7 +34,7 @@ namespace Seltezo.Tests
             return view;
         }
 
-        private static TreeView Tree(DataFunctionsAdministrationView p_view)
+        private static TreeView Tree(Form p_view)
         {
             return p_view.Controls.Find("trvDataFunctions", true).OfType<TreeView>().Single();
         }
@@ -77,23 +77,40 @@ namespace Seltezo.Tests
         }
 
         [Fact]
-        public void ANewWorkflowChosenAndSavedLandsInTheLibraryAndShowsByLibraryAndByProviderPath()
+        public void ANewWorkflowSavedInAChosenLibraryFolderShowsByLibraryAndByProviderPath()
         {
             HostFixture.StoreCredentials(HostFixture.User, HostFixture.Password);
+            var library = _host.Application.GetService<LibraryManager>();
             using (DataFunctionsAdministrationView view = OpenWindow())
             {
-                // New browses the server's workflows: open the folder, select a workflow, save it
-                // from the editor with its default library folder, then close the browser.
+                SaveWorkflow(new DataFunctionsAdministrationPresenter("knime"), "/Summary");
+                LibraryItem folder;
+                library.TryGetItem(LibraryFolder, LibraryItemType.Folder, out folder);
+                library.CreateFolder(folder, "Sales", new LibraryItemMetadataSettings());
+
+                // New browses the server's workflows: open the folder, select a workflow, choose its
+                // library folder in the picker and save it from the editor, then close the browser.
                 Ui.WhenShown("ProviderFunctionsView", p_browser =>
                 {
-                    TreeView workflows = p_browser.Controls.Find("trvDataFunctions", true).OfType<TreeView>().Single();
-                    Ui.Until(() => workflows.Nodes.Count == 1);
-                    workflows.Nodes[0].Expand();
-                    Ui.Until(() => workflows.Nodes[0].Nodes.Cast<TreeNode>().Any(p_node => p_node.Text == "Scoring"));
+                    TreeView workflows = Tree(p_browser);
+                    Ui.Until(() => workflows.Nodes.Count == 2);
+                    Ui.Until(() =>
+                    {
+                        // The browser's own load may rebuild the tree after a first expand.
+                        workflows.Nodes[0].Expand();
+                        return workflows.Nodes[0].Nodes.Cast<TreeNode>().Any(p_node => p_node.Text == "Scoring");
+                    });
                     workflows.SelectedNode = workflows.Nodes[0].Nodes.Cast<TreeNode>().First(p_node => p_node.Text == "Scoring");
                     Ui.WhenShown("EditDataFunctionView", p_editor =>
                     {
-                        Assert.Equal(LibraryFolder, Ui.Control<TextBox>(p_editor, "txtLibraryPath").Text);
+                        Ui.WhenShown("Select Library Folder", p_picker =>
+                        {
+                            TreeView folders = Tree(p_picker);
+                            Ui.Until(() => folders.Nodes.Cast<TreeNode>().Any(p_node => p_node.Text == "Sales"));
+                            folders.SelectedNode = folders.Nodes.Cast<TreeNode>().First(p_node => p_node.Text == "Sales");
+                            Ui.Control<Button>(p_picker, "btnSelect").PerformClick();
+                        });
+                        Ui.Control<Button>(p_editor, "btnSelectLibraryPath").PerformClick();
                         Ui.Control<Button>(p_editor, "btnSave").PerformClick();
                         Ui.Control<Button>(p_editor, "btnClose").PerformClick();
                     });
@@ -102,17 +119,25 @@ namespace Seltezo.Tests
                 });
                 view.btnNew.PerformClick();
 
-                var definition = DataFunctionDefinition.Load(LibraryItem("Scoring"), null);
+                var definition = DataFunctionDefinition.Load(LibraryItem("Sales/Scoring"), null);
                 Assert.Equal(new[] { "threshold", "label", "options", "table" }, definition.InputParameters.Select(p_parameter => p_parameter.Name).ToArray());
                 Assert.Equal(5, definition.OutputParameters.Count);
                 Assert.Equal("/Examples/Scoring", definition.Settings["path"]);
 
                 TreeView tree = Tree(view);
-                Ui.Until(() => tree.Nodes.Cast<TreeNode>().Any(p_node => p_node.Text == "Scoring"));
+                Ui.Until(() =>
+                {
+                    TreeNode sales = tree.Nodes.Cast<TreeNode>().FirstOrDefault(p_node => p_node.Text == "Sales");
+                    sales?.Expand();
+                    return sales != null && sales.Nodes.Cast<TreeNode>().Any(p_child => p_child.Text == "Scoring");
+                });
+                // By provider path, a function of a top-level workflow stands at the top level.
                 view.cboDisplayMode.SelectedIndex = 1;
-                Ui.Until(() => tree.Nodes.Count == 1 && tree.Nodes[0].Text == "Examples" && tree.Nodes[0].Nodes.Cast<TreeNode>().Any(p_node => p_node.Text == "Scoring"));
+                Ui.Until(() => tree.Nodes.Count == 2 && tree.Nodes.Cast<TreeNode>().Any(p_node => p_node.Text == "Examples" && p_node.Nodes.Cast<TreeNode>().Any(p_child => p_child.Text == "Scoring")));
+                Assert.IsType<ProviderFunctionCatalogElement>(((CatalogTreeElement)tree.Nodes.Cast<TreeNode>().Single(p_node => p_node.Text == "Summary")).CatalogElement);
             }
-            _host.Application.GetService<LibraryManager>().Delete(LibraryItem("Scoring"));
+            library.Delete(LibraryItem("Summary"));
+            library.Delete(LibraryItem("Sales/Scoring").Parent);
         }
 
         [Fact]

@@ -39,7 +39,7 @@ namespace Seltezo.Tests
         public void LoadsTheCatalogOfTheRootAndOfAFolder()
         {
             var model = Model();
-            var root = Assert.IsType<FolderCatalogElement>(Assert.Single(model.LoadCatalogFromProvider()));
+            var root = Assert.IsType<FolderCatalogElement>(model.LoadCatalogFromProvider()[0]);
             Assert.Equal("/Examples", root.Path);
             var children = model.LoadCatalogFromProvider(root);
             Assert.Equal(new[] { "/Examples/Archive", "/Examples/Failing", "/Examples/Scoring" }, children.Select(p_child => p_child.Path).ToArray());

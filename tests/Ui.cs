@@ -26,14 +26,15 @@ namespace Seltezo.Tests
         }
 
         /// <summary>
-        /// Runs the action on the first visible open form of the given type name once it shows.
+        /// Runs the action on the first visible open form of the given type name or title once it
+        /// shows.
         /// </summary>
-        public static void WhenShown(string p_typeName, Action<Form> p_action)
+        public static void WhenShown(string p_typeNameOrTitle, Action<Form> p_action)
         {
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (p_sender, p_args) =>
             {
-                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(p_form => p_form.GetType().Name == p_typeName && p_form.Visible);
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(p_form => (p_form.GetType().Name == p_typeNameOrTitle || p_form.Text == p_typeNameOrTitle) && p_form.Visible);
                 if (form != null)
                 {
                     timer.Stop();

@@ -149,7 +149,7 @@ namespace Seltezo.DataFunction.Views
 			// lblDisplayMode
 			// 
 			this.lblDisplayMode.AutoSize = true;
-			this.lblDisplayMode.Location = new System.Drawing.Point(620, 20);
+			this.lblDisplayMode.Location = new System.Drawing.Point(637, 20);
 			this.lblDisplayMode.Name = "lblDisplayMode";
 			this.lblDisplayMode.Size = new System.Drawing.Size(44, 13);
 			this.lblDisplayMode.TabIndex = 7;
@@ -161,9 +161,9 @@ namespace Seltezo.DataFunction.Views
 			this.cboDisplayMode.Items.AddRange(new object[] {
 			"By library path",
 			"By provider path"});
-			this.cboDisplayMode.Location = new System.Drawing.Point(670, 16);
+			this.cboDisplayMode.Location = new System.Drawing.Point(684, 16);
 			this.cboDisplayMode.Name = "cboDisplayMode";
-			this.cboDisplayMode.Size = new System.Drawing.Size(120, 21);
+			this.cboDisplayMode.Size = new System.Drawing.Size(107, 21);
 			this.cboDisplayMode.TabIndex = 8;
 			// 
 			// tsBottom

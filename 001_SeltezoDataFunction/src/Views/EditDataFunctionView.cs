@@ -296,9 +296,9 @@ namespace Seltezo.DataFunction.Views
             {
                 // Every property change on the picker presenter copies a non-blank selected folder
                 // path into the edited element while the picker is open.
-                if (view.Presenter != null && view.Presenter.SelectedFolderCatalogElement != null && !string.IsNullOrWhiteSpace(view.Presenter.SelectedFolderCatalogElement.Path))
+                if (presenter != null && presenter.SelectedFolderCatalogElement != null && !string.IsNullOrWhiteSpace(presenter.SelectedFolderCatalogElement.Path))
                 {
-                    Presenter.SelectedFunctionCatalogElement.LibraryPath = view.Presenter.SelectedFolderCatalogElement.Path;
+                    Presenter.SelectedFunctionCatalogElement.LibraryPath = presenter.SelectedFolderCatalogElement.Path;
                     InitValues();
                 }
             };

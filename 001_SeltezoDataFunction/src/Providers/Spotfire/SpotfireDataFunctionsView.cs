@@ -87,7 +87,7 @@ namespace Seltezo.DataFunction.Providers.Spotfire
 			Dictionary<string, FolderCatalogElement> folderPath = new Dictionary<string, FolderCatalogElement>();
 			// The group captures the last segment after the final '/', which is the function's own
 			// name.
-			System.Text.RegularExpressions.Regex re = new System.Text.RegularExpressions.Regex("^.+/(?'providerName'.+)$");
+			System.Text.RegularExpressions.Regex re = new System.Text.RegularExpressions.Regex("^.*/(?'providerName'.+)$");
 			foreach (ProviderFunctionCatalogElement p in providerFunctions)
 			{
 				// This removes the last segment from the end of the path and splits the rest. For
