@@ -88,8 +88,10 @@ namespace Seltezo.Tests
                 library.TryGetItem(LibraryFolder, LibraryItemType.Folder, out folder);
                 library.CreateFolder(folder, "Sales", new LibraryItemMetadataSettings());
 
-                // New browses the server's workflows: open the folder, select a workflow, choose its
-                // library folder in the picker and save it from the editor, then close the browser.
+                // New browses the server's workflows: open the folder, select a workflow, edit it,
+                // choose its library folder in the picker, save it from the editor once closing has
+                // asked first, then close the browser, which a save keeps open.
+                bool editorKeptOpen = false, browserKeptOpen = false;
                 Ui.WhenShown("ProviderFunctionsView", p_browser =>
                 {
                     TreeView workflows = Tree(p_browser);
@@ -110,14 +112,22 @@ namespace Seltezo.Tests
                             folders.SelectedNode = folders.Nodes.Cast<TreeNode>().First(p_node => p_node.Text == "Sales");
                             Ui.Control<Button>(p_picker, "btnSelect").PerformClick();
                         });
+                        Ui.Control<TextBox>(p_editor, "txtDescription").Text = "Scores rows";
                         Ui.Control<Button>(p_editor, "btnSelectLibraryPath").PerformClick();
+                        System.Windows.Forms.Timer prompt = Ui.AnswerMessageBox("Cancel");
+                        Ui.Control<Button>(p_editor, "btnClose").PerformClick();
+                        prompt.Stop();
+                        editorKeptOpen = p_editor.Visible;
                         Ui.Control<Button>(p_editor, "btnSave").PerformClick();
                         Ui.Control<Button>(p_editor, "btnClose").PerformClick();
                     });
                     Ui.Control<Button>(p_browser, "btnSelect").PerformClick();
+                    browserKeptOpen = p_browser.Visible;
                     Ui.Control<Button>(p_browser, "btnCancel").PerformClick();
                 });
                 view.btnNew.PerformClick();
+                Assert.True(editorKeptOpen);
+                Assert.True(browserKeptOpen);
 
                 var definition = DataFunctionDefinition.Load(LibraryItem("Sales/Scoring"), null);
                 Assert.Equal(new[] { "threshold", "label", "options", "table" }, definition.InputParameters.Select(p_parameter => p_parameter.Name).ToArray());

@@ -14,6 +14,7 @@ using Seltezo.DataFunction.Providers.Spotfire;
 using Seltezo.DataFunction.TypeIdentifiers;
 using Spotfire.Dxp.Data;
 using Spotfire.Dxp.Data.DataFunctions;
+using Spotfire.Dxp.Framework.Library;
 using Xunit;
 using ApplicationContext = Seltezo.DataFunction.Context.ApplicationContext;
 
@@ -108,6 +109,18 @@ namespace Seltezo.Tests
 
             model.Delete(function);
             Assert.Empty(model.LoadCatalogFromProvider(folder));
+
+            // Beside an existing folder only the missing one is created; a name with regex
+            // characters keeps its library path; a data function saved without a provider path,
+            // as another tool saves one, is listed too.
+            model.SaveSpotfireDataFunction(Function("/Examples/Scoring (v2)", "/Library/Other"));
+            LibraryItem other;
+            Assert.True(_host.Application.GetService<LibraryManager>().TryGetItem("/Library/Other", LibraryItemType.Folder, out other));
+            DataFunctionDefinition saved;
+            new DataFunctionDefinitionBuilder("Plain", TypeIdentifiersFactory.GetProviderDataFunctionTypeIdentifier("knime")).Build().SaveAs(other, "Plain", new List<string>(), out saved);
+            var functions = model.LoadCatalogFromProvider(new FolderCatalogElement("/Library/Other", "spotfire")).Cast<ProviderFunctionCatalogElement>().ToArray();
+            Assert.Equal(new[] { "Plain", "Scoring (v2)" }, functions.Select(p_function => p_function.Name).ToArray());
+            Assert.All(functions, p_function => Assert.Equal("/Library/Other", p_function.LibraryPath));
         }
 
         [Fact]

@@ -27,9 +27,9 @@ namespace Seltezo.Tests
 
         /// <summary>
         /// Runs the action on the first visible open form of the given type name or title once it
-        /// shows.
+        /// shows. Stopping the returned timer gives up waiting.
         /// </summary>
-        public static void WhenShown(string p_typeNameOrTitle, Action<Form> p_action)
+        public static System.Windows.Forms.Timer WhenShown(string p_typeNameOrTitle, Action<Form> p_action)
         {
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (p_sender, p_args) =>
@@ -42,14 +42,15 @@ namespace Seltezo.Tests
                 }
             };
             timer.Start();
+            return timer;
         }
 
         /// <summary>
         /// Clicks the button of a message box that reads the given text.
         /// </summary>
-        public static void AnswerMessageBox(string p_button)
+        public static System.Windows.Forms.Timer AnswerMessageBox(string p_button)
         {
-            WhenShown("MessageBoxForm", p_form => p_form.Controls.OfType<Button>().First(p_candidate => p_candidate.Text.Replace("&", "") == p_button).PerformClick());
+            return WhenShown("MessageBoxForm", p_form => p_form.Controls.OfType<Button>().First(p_candidate => p_candidate.Text.Replace("&", "") == p_button).PerformClick());
         }
 
         /// <summary>

@@ -203,15 +203,21 @@ namespace Seltezo.DataFunction.Context
 
         public void SetProviderPreferencesInLocalCache(string p_providerName, BaseProviderPreferences p_preferences)
         {
-            _providerPreferencesCache[GetProviderPreferenceCacheKey(p_providerName)] = p_preferences;
+            lock (_providerPreferencesCache)
+            {
+                _providerPreferencesCache[GetProviderPreferenceCacheKey(p_providerName)] = p_preferences;
+            }
         }
 
         public BaseProviderPreferences GetProviderPreferenceFromLocalCache(string p_providerName)
         {
             BaseProviderPreferences pref;
-            if (_providerPreferencesCache.TryGetValue(GetProviderPreferenceCacheKey(p_providerName), out pref))
+            lock (_providerPreferencesCache)
             {
-                return pref;
+                if (_providerPreferencesCache.TryGetValue(GetProviderPreferenceCacheKey(p_providerName), out pref))
+                {
+                    return pref;
+                }
             }
             return null;
         }
@@ -224,7 +230,7 @@ namespace Seltezo.DataFunction.Context
         }
 
         /// <summary>
-        /// Accessed without a lock; shared across threads only through the singleton.
+        /// Shared across threads through the singleton, so it is read and written under its own lock.
         /// </summary>
         private readonly Dictionary<string, BaseProviderPreferences> _providerPreferencesCache;
         /// <summary>

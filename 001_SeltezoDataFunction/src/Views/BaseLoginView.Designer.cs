@@ -10,6 +10,9 @@ namespace Seltezo.DataFunction.Views
             {
                 components.Dispose();
             }
+            // The model outlives the dialog, so the dialog's handler is removed from it.
+            if (disposing)
+                Model = null;
             base.Dispose(disposing);
         }
 

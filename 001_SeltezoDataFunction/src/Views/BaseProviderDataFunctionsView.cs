@@ -238,7 +238,7 @@ namespace Seltezo.DataFunction.Views
         /// <summary>
         /// Rebuilds the root nodes on the UI thread from a snapshot of Presenter.Catalog. Old nodes
         /// are unsubscribed before Clear so they stop reacting. Without a handle, the rebuild waits
-        /// for HandleCreated. That handler is never removed, so a recreated handle runs it again.
+        /// for HandleCreated, and that handler removes itself once it has run.
         /// </summary>
         protected virtual void OnCatalogChanged()
         {
@@ -265,7 +265,8 @@ namespace Seltezo.DataFunction.Views
             }
             else
             {
-                EventHandler handle = (p_sender, p_args) => Invoke(initTree);
+                EventHandler handle = null;
+                handle = (p_sender, p_args) => { HandleCreated -= handle; Invoke(initTree); };
                 HandleCreated += handle;
             }
         }
@@ -327,14 +328,14 @@ namespace Seltezo.DataFunction.Views
                 if (p_treeNodeParent == null)
                 {
                     // A duplicate sibling Name gets a suffix: a second "Sales" becomes "Sales
-                    // (1)". Text keeps the original name.
-                    int count = DataFunctionsTreeView.Nodes.OfType<CatalogTreeElement>().Count(ce => ce.Name == p_newNode.Name);
+                    // (1)", a third "Sales (2)". Text keeps the original name.
+                    int count = DataFunctionsTreeView.Nodes.OfType<CatalogTreeElement>().Count(ce => ce.Text == p_newNode.Text);
                     p_newNode.Name = count > 0 ? $"{p_newNode.Name} ({count})" : p_newNode.Name;
                     DataFunctionsTreeView.Nodes.Add(p_newNode);
                 }
                 else
                 {
-                    int count = p_treeNodeParent.Nodes.OfType<CatalogTreeElement>().Count(ce => ce.Name == p_newNode.Name);
+                    int count = p_treeNodeParent.Nodes.OfType<CatalogTreeElement>().Count(ce => ce.Text == p_newNode.Text);
                     p_newNode.Name = count > 0 ? $"{p_newNode.Name} ({count})" : p_newNode.Name;
                     p_treeNodeParent.Nodes.Add(p_newNode);
                 }

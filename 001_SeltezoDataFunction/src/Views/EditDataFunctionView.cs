@@ -247,8 +247,12 @@ namespace Seltezo.DataFunction.Views
 
         private void OnCancel(object sender, EventArgs e)
         {
-            // Marks the close as a cancel so OnClosing asks before discarding unsaved edits.
-            this.LastSaveResult = DialogResult.Cancel;
+            // Marks the close as a cancel so OnClosing asks before discarding unsaved edits. A save
+            // with no edit after it stays OK.
+            if (this.LastSaveResult != DialogResult.OK || this.IsDirty)
+            {
+                this.LastSaveResult = DialogResult.Cancel;
+            }
             this.Close();
         }
 
@@ -256,8 +260,10 @@ namespace Seltezo.DataFunction.Views
         {
             // The picker shares this presenter, so choosing a function there raises
             // SelectedFunctionCatalogElement here and reloads the form.
-            ProviderFunctionsView dfview = new ProviderFunctionsView(this._presenter.ProviderName, this._presenter);
-            dfview.ShowDialog();
+            using (ProviderFunctionsView dfview = new ProviderFunctionsView(this._presenter.ProviderName, this._presenter))
+            {
+                dfview.ShowDialog();
+            }
         }
 
         private void OnSave(object sender, EventArgs e)
@@ -295,17 +301,23 @@ namespace Seltezo.DataFunction.Views
             PropertyChangedEventHandler l_handler = (p_sender, p_args) =>
             {
                 // Every property change on the picker presenter copies a non-blank selected folder
-                // path into the edited element while the picker is open.
+                // path into the edited element while the picker is open. Edits made before stay
+                // marked as unsaved.
                 if (presenter != null && presenter.SelectedFolderCatalogElement != null && !string.IsNullOrWhiteSpace(presenter.SelectedFolderCatalogElement.Path))
                 {
                     Presenter.SelectedFunctionCatalogElement.LibraryPath = presenter.SelectedFolderCatalogElement.Path;
+                    bool isDirty = this.IsDirty;
                     InitValues();
+                    this.IsDirty = isDirty;
                 }
             };
             presenter.PropertyChanged += l_handler;
             view.Text = "Select Library Folder";
 
-            view.ShowDialog();
+            using (view)
+            {
+                view.ShowDialog();
+            }
             // Detached after the modal dialog returns, so later changes on that presenter no
             // longer touch this element.
             presenter.PropertyChanged -= l_handler;
@@ -313,9 +325,11 @@ namespace Seltezo.DataFunction.Views
 
         protected override void Dispose(bool disposing)
         {
-            // components owns the two binding sources created with it.
+            // components owns the two binding sources created with it. The presenter outlives the
+            // form, so the form's handler is removed from it.
             if (disposing && (this.components != null))
             {
+                this.Presenter = null;
                 this.components.Dispose();
             }
             base.Dispose(disposing);

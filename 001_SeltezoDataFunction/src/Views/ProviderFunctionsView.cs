@@ -118,10 +118,12 @@ namespace Seltezo.DataFunction.Views
 				try
 				{
 					_currentlyEditing = true;
-					EditDataFunctionView editDataFunctionView = new EditDataFunctionView(this.Presenter, false);
-					// Any result other than OK counts as cancelled and closes this form. If the
-					// dialog throws, the error is logged and the form stays open.
-					hasBeenCancelled = editDataFunctionView.ShowDialog() != DialogResult.OK;
+					using (EditDataFunctionView editDataFunctionView = new EditDataFunctionView(this.Presenter, false))
+					{
+						// Any result other than OK counts as cancelled and closes this form. If the
+						// dialog throws, the error is logged and the form stays open.
+						hasBeenCancelled = editDataFunctionView.ShowDialog() != DialogResult.OK;
+					}
 				}
 				catch (Exception E)
 				{

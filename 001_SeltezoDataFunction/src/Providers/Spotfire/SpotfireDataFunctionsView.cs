@@ -67,14 +67,16 @@ namespace Seltezo.DataFunction.Providers.Spotfire
 				}
 			};
 
-			// Invoke needs a window handle. Before one exists, the build waits for HandleCreated.
+			// Invoke needs a window handle. Before one exists, the build waits for HandleCreated,
+			// once.
 			if (IsHandleCreated)
 			{
 				Invoke(initTree);
 			}
 			else
 			{
-				EventHandler onloadrender = (EventHandler)((p_sender, p_args) => Invoke(initTree));
+				EventHandler onloadrender = null;
+				onloadrender = (EventHandler)((p_sender, p_args) => { HandleCreated -= onloadrender; Invoke(initTree); });
 				HandleCreated += onloadrender;
 			}
 		}

@@ -82,22 +82,34 @@ namespace Seltezo.DataFunction.Providers.Spotfire
                         CatalogElement newElement = null;
 
                         ManualResetEvent resetEvent = new ManualResetEvent(false);
+                        System.Exception loadError = null;
 
                         // Each definition is loaded and converted on a worker thread while this
                         // thread waits on resetEvent, so items are added one at a time and in
-                        // search order.
+                        // search order. A failure there is raised again on this thread.
                         threadService.ExecuteOnWorkerThread("DFLoadingthread",
                             delegate
                             {
+                                try
+                                {
+                                    DataFunctionDefinition dataFunction = DataFunctionDefinition.Load(df, libraryManager);
 
-                                DataFunctionDefinition dataFunction = DataFunctionDefinition.Load(df, libraryManager);
-
-                                newElement = LoadFrom(dataFunction);
+                                    newElement = LoadFrom(dataFunction);
+                                }
+                                catch (System.Exception e)
+                                {
+                                    loadError = e;
+                                }
 
                                 resetEvent.Set();
 
                             });
                         resetEvent.WaitOne();
+                        resetEvent.Dispose();
+                        if (loadError != null)
+                        {
+                            throw new System.ApplicationException(loadError.Message, loadError);
+                        }
 
                         results.Add(newElement);
 
@@ -190,12 +202,14 @@ namespace Seltezo.DataFunction.Providers.Spotfire
                 string providerName = p_dfDefinition.Settings.ContainsKey("providerName") ? p_dfDefinition.Settings["providerName"] : TypeIdentifiersFactory.GetProviderNameFromExecutorTypeIdentifier(p_dfDefinition.ServiceType);
                 // Removes the trailing "/DisplayName" to get the parent folder, e.g. "/A/B/Func"
                 // with display name "Func" gives "/A/B".
-                var r = new Regex("/" + p_dfDefinition.DisplayName + "$");
+                var r = new Regex("/" + Regex.Escape(p_dfDefinition.DisplayName) + "$");
 
                 string libraryPath = r.Replace(libraryItem.Path, string.Empty);
 
 
-                var providerFunctionCatalogElement = new ProviderFunctionCatalogElement(p_dfDefinition.Settings["path"], providerName);
+                // A data function saved without a provider path, e.g. by another tool, keeps its
+                // library path.
+                var providerFunctionCatalogElement = new ProviderFunctionCatalogElement(p_dfDefinition.Settings.ContainsKey("path") ? p_dfDefinition.Settings["path"] : libraryItem.Path, providerName);
 
                 providerFunctionCatalogElement.LibraryPath = libraryPath;
 
@@ -224,7 +238,7 @@ namespace Seltezo.DataFunction.Providers.Spotfire
 
         /// <summary>
         /// Returns the folder at LibraryPath. When it is not found, the folder is built one segment
-        /// at a time from the root.
+        /// at a time from the root, creating only the folders that are missing.
         /// </summary>
         private static LibraryItem GetLibraryFolder(ProviderFunctionCatalogElement p_function, LibraryManager p_libraryManager = null)
         {
@@ -250,7 +264,8 @@ namespace Seltezo.DataFunction.Providers.Spotfire
 
                     if (p_libraryManager.TryGetItem(currFolderPath, LibraryItemType.Folder, out parentFolder))
                     {
-                        itemFolder = p_libraryManager.CreateFolder(parentFolder, folderNames[i], new LibraryItemMetadataSettings());
+                        if (!p_libraryManager.TryGetItem(currFolderPath + folderNames[i], LibraryItemType.Folder, out itemFolder))
+                            itemFolder = p_libraryManager.CreateFolder(parentFolder, folderNames[i], new LibraryItemMetadataSettings());
 
                     }
                     else
@@ -279,7 +294,7 @@ namespace Seltezo.DataFunction.Providers.Spotfire
 
         public override void Logout()
         {
-            IsAuthenticated = true;
+            IsAuthenticated = false;
         }
 
         public override void Delete(ProviderFunctionCatalogElement p_functionElement)
