@@ -72,6 +72,11 @@ namespace Seltezo.Tests
             var outputs = function.OutputParameters.ToDictionary(p_parameter => p_parameter.Name, p_parameter => p_parameter.ParameterType);
             Assert.Equal(ParameterType.Value, outputs["count"]);
             Assert.Equal(ParameterType.Table, outputs["table"]);
+
+            // An array travels as JSON text.
+            var summary = new ProviderFunctionCatalogElement("/Summary", "knime");
+            model.LoadProviderFunction(summary);
+            Assert.Equal(DataType.String, Assert.Single(summary.InputParameters.Single(p_parameter => p_parameter.Name == "ids").AllowedDataTypes));
         }
 
         [Fact]
@@ -146,7 +151,7 @@ namespace Seltezo.Tests
             var factory = ApplicationContext.Context.GetProviderExportedValue<ResultRowReaderFactory>("knime");
             var cases = new Dictionary<string, Tuple<DataType, object>>
             {
-                { "0.5", Tuple.Create(DataType.Real, (object)0.5f) },
+                { "0.123456789", Tuple.Create(DataType.Real, (object)0.123456789) },
                 { "42", Tuple.Create(DataType.Integer, (object)42) },
                 { "true", Tuple.Create(DataType.Boolean, (object)true) },
                 { "\"done\"", Tuple.Create(DataType.String, (object)"done") }

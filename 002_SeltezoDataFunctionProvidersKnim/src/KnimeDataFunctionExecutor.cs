@@ -143,9 +143,10 @@ namespace Seltezo.DataFunction.Providers.Knime
                             if (inputParam.ParameterType == ParameterType.Table)
                             {
                                 // GetTempFileName creates an empty .tmp file; the .sbdf name is a
-                                // different path, so that .tmp file is left behind and only the
-                                // .sbdf is tracked.
-                                var inputFileName = Path.GetTempFileName().Replace(".tmp", ".sbdf");
+                                // different path, so both are tracked.
+                                var tempFileName = Path.GetTempFileName();
+                                var inputFileName = tempFileName.Replace(".tmp", ".sbdf");
+                                resultTempFiles.Add(tempFileName);
                                 resultTempFiles.Add(inputFileName);
                                 // The writer stream is closed before the file is reopened for
                                 // reading below, so the upload sees the complete SBDF data.
@@ -187,10 +188,10 @@ namespace Seltezo.DataFunction.Providers.Knime
                             {
                                 var value = string.Empty;
                                 // All rows are concatenated with no separator, so a value of 4
-                                // followed by 2 is sent as 42; a null cell makes ToString throw.
+                                // followed by 2 is sent as 42; a null cell adds nothing.
                                 while (dataReader.MoveNext())
                                 {
-                                    value += dataReader.Columns[0].Cursor.CurrentDataValue.ValidValue.ToString();
+                                    value += dataReader.Columns[0].Cursor.CurrentDataValue.ValidValue?.ToString();
                                 }
                                 if (!string.IsNullOrWhiteSpace(value))
                                 {

@@ -214,7 +214,7 @@ namespace Seltezo.DataFunction.Providers.Knime
                 builtParam.Description = paramDescription;
 
                 // Only Value parameters get an allowed data type. GetSpotfireDataType throws for
-                // types it does not know, such as "array".
+                // types it does not know.
                 if (paramType == ParameterType.Value && !string.IsNullOrWhiteSpace(propertyType))
                 {
                     builtParam.AllowedDataTypes.Add(GetSpotfireDataType(propertyType));
@@ -225,9 +225,8 @@ namespace Seltezo.DataFunction.Providers.Knime
         }
 
         /// <summary>
-        /// A scalar is optional when its "default" is non-blank. An object is optional only when
-        /// more than one nested "default" is found under properties; for example, two defaults give
-        /// true and one gives false.
+        /// A scalar is optional when its "default" is non-blank. An object is optional when a
+        /// nested "default" is found under properties.
         /// </summary>
         private bool GetIsOptional(JObject p_propertyValue, string p_propertyType)
         {
@@ -246,18 +245,19 @@ namespace Seltezo.DataFunction.Providers.Knime
             }
             else
             {
-                return p_propertyValue.SelectTokens("$.properties..default").Count() > 1;
+                return p_propertyValue.SelectTokens("$.properties..default").Count() > 0;
             }
         }
 
         /// <summary>
-        /// An "object" maps to String, so a structured value travels as JSON text.
+        /// An "object" or an "array" maps to String, so a structured value travels as JSON text.
         /// </summary>
         private DataType GetSpotfireDataType(string p_propertyType)
         {
             switch (p_propertyType.ToLower())
             {
                 case "object":
+                case "array":
                 case "string":
                     return DataType.String;
                 case "integer":

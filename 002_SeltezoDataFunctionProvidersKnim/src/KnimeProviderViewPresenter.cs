@@ -48,8 +48,10 @@ namespace Seltezo.DataFunction.Providers.Knime
         /// </summary>
         public override void Login()
         {
-            KnimeLoginForm loginForm = new KnimeLoginForm(InnerProviderModel);
-            loginForm.ShowDialog();
+            using (KnimeLoginForm loginForm = new KnimeLoginForm(InnerProviderModel))
+            {
+                loginForm.ShowDialog();
+            }
             IsAuthenticated = ProviderModel.IsAuthenticated;
 
             if (IsAuthenticated)

@@ -28,9 +28,8 @@ namespace Seltezo.DataFunction.Providers.Knime
                 switch (jToken.Type)
                 {
                     case JTokenType.Float:
-                        // A JSON float is read as a float, so values with more precision than a
-                        // float lose it.
-                        return new ResultDataRowReader<float>(p_columnName, DataType.Real, new List<float>() {jToken.Value<float>()});
+                        // A JSON float is read as a double, the type of a Real column.
+                        return new ResultDataRowReader<double>(p_columnName, DataType.Real, new List<double>() {jToken.Value<double>()});
                     case JTokenType.Integer:
                         // Values outside the int range will fail on Value<int>().
                         return new ResultDataRowReader<int>(p_columnName, DataType.Integer, new List<int>() {jToken.Value<int>()});
