@@ -109,6 +109,8 @@ namespace Seltezo.Tests
                 Assert.Contains("has failed with errors", error.Message);
                 Assert.Contains("Node : Row Filter #3", error.Message);
                 Assert.Contains("Column 'score' not found", error.Message);
+                // A node message without a node still fails the job.
+                Assert.Contains("Message : Workflow stopped", error.Message);
             }
             client.DeleteJob(failingId);
         }

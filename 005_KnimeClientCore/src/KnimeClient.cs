@@ -135,14 +135,14 @@ namespace Knime.Client.Core
         {
             Uri uriServer = new Uri($"{ServerUrl}/rest/v4/auth/session/");
 
+            //Call delete session session end point
+            _client.DeleteAsync(uriServer).Wait(5000);
+
             //Delete JsessionId cookie
             foreach (Cookie cookie in _cookieContainer.GetCookies(uriServer))
             {
                 cookie.Expired = true;
             }
-
-            //Call delete session session end point
-            _client.DeleteAsync(uriServer).Wait(5000);
             _client.CancelPendingRequests();
             // The client is disposed and rebuilt so the next login starts without old cookies or
             // default headers.
@@ -599,13 +599,11 @@ namespace Knime.Client.Core
                                             var nodeMessageObject = nodeMessage.Value<JObject>();
                                             if (nodeMessageObject != null)
                                             {
-                                                // A node message that lacks "node", "messageType" or
-                                                // "message" throws here; the catch logs it and
-                                                // executionError stays null, so the job's error is
-                                                // not thrown on this pass.
-                                                errorMessage.AppendLine("Node : " + nodeMessageObject.GetValue("node").Value<string>());
-                                                errorMessage.AppendLine("\tMessageLevel : " + nodeMessageObject.GetValue("messageType").Value<string>());
-                                                errorMessage.AppendLine("\tMessage : " + nodeMessageObject.GetValue("message").Value<string>());
+                                                // A field that a node message lacks is left
+                                                // blank.
+                                                errorMessage.AppendLine("Node : " + nodeMessageObject.Value<string>("node"));
+                                                errorMessage.AppendLine("\tMessageLevel : " + nodeMessageObject.Value<string>("messageType"));
+                                                errorMessage.AppendLine("\tMessage : " + nodeMessageObject.Value<string>("message"));
                                             }
                                         }
                                     }
