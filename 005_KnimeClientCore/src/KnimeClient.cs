@@ -135,14 +135,14 @@ namespace Knime.Client.Core
         {
             Uri uriServer = new Uri($"{ServerUrl}/rest/v4/auth/session/");
 
-            //Call delete session session end point
-            _client.DeleteAsync(uriServer).Wait(5000);
-
             //Delete JsessionId cookie
             foreach (Cookie cookie in _cookieContainer.GetCookies(uriServer))
             {
                 cookie.Expired = true;
             }
+
+            //Call delete session session end point
+            _client.DeleteAsync(uriServer).Wait(5000);
             _client.CancelPendingRequests();
             // The client is disposed and rebuilt so the next login starts without old cookies or
             // default headers.
