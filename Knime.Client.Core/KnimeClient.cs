@@ -280,7 +280,7 @@ namespace Knime.Client.Core
         public string GetWorkflowTags(string workflowPath)
         {
             JObject metadata = GetWorkflowMetadata(workflowPath);
-            string workflowDescription = string.Empty;
+            string workflowTags = string.Empty;
             if (metadata != null)
             {
                 var description = metadata.SelectToken("$.info.description");
@@ -291,12 +291,12 @@ namespace Knime.Client.Core
 
                     // Without the marker, or with nothing after it, no tags are found and an empty
                     // string is returned.
-                    workflowDescription = match.Success && match.Groups["tags"].Success
+                    workflowTags = match.Success && match.Groups["tags"].Success
                         ? match.Groups["tags"].Value
                         : string.Empty;
                 }
             }
-            return workflowDescription;
+            return workflowTags;
         }
 
         /// <summary>
@@ -322,11 +322,11 @@ namespace Knime.Client.Core
                         var outputValues = job.SelectToken("outputValues");
                         if (outputValues != null)
                         {
-                            foreach (JToken ouput in outputValues.Children())
+                            foreach (JToken output in outputValues.Children())
                             {
-                                if (ouput.Type == JTokenType.Property)
+                                if (output.Type == JTokenType.Property)
                                 {
-                                    outputParameters.Add(ouput.Value<JProperty>());
+                                    outputParameters.Add(output.Value<JProperty>());
                                 }
                             }
                             // Leaves the loop once outputs are read; the finally block still runs
@@ -449,8 +449,8 @@ namespace Knime.Client.Core
         {
             if (Validate())
             {
-                string openapiGetWorkflowUrl = $"{ServerUrl}/rest/v4/repository/{workflowPath}:jobs";
-                HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, new Uri(openapiGetWorkflowUrl))
+                string createJobUrl = $"{ServerUrl}/rest/v4/repository/{workflowPath}:jobs";
+                HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, new Uri(createJobUrl))
                 {
                     Content = new StringContent(string.Empty, Encoding.UTF8, "application/json")
                 };
@@ -540,17 +540,16 @@ namespace Knime.Client.Core
                     // throws.
                     while (!jobExecutionFinished)
                     {
-                        var jobSatusTask = _client.GetAsync(new Uri($"{ServerUrl}/rest/v4/jobs/{jobId}"));
-                        jobSatusTask.Wait();
+                        var jobStatusTask = _client.GetAsync(new Uri($"{ServerUrl}/rest/v4/jobs/{jobId}"));
+                        jobStatusTask.Wait();
                         Exception executionError = null;
-                        if (jobSatusTask.IsCompleted && jobSatusTask.Result.IsSuccessStatusCode)
+                        if (jobStatusTask.IsCompleted && jobStatusTask.Result.IsSuccessStatusCode)
                         {
-                            Task<string> content = jobSatusTask.Result.Content.ReadAsStringAsync();
+                            Task<string> content = jobStatusTask.Result.Content.ReadAsStringAsync();
                             content.Wait();
-                            string jobString = content.Result;
                             try
                             {
-                                job = JsonConvert.DeserializeObject<JObject>(jobString);
+                                job = JsonConvert.DeserializeObject<JObject>(content.Result);
                                 // Throws when "state" is absent; the catch below only logs it, so
                                 // polling goes on until a final state or the timeout.
                                 string state = job.GetValue("state").Value<string>();
@@ -619,9 +618,9 @@ namespace Knime.Client.Core
                             if (executionError != null) throw executionError;
                             if(jobExecutionFinished) break;
                         }
-                        else if (jobSatusTask.IsCompleted)
+                        else if (jobStatusTask.IsCompleted)
                         {
-                            Task<string> reason = jobSatusTask.Result.Content.ReadAsStringAsync();
+                            Task<string> reason = jobStatusTask.Result.Content.ReadAsStringAsync();
                             reason.Wait();
                             string errorMessage = reason.Result;
                             Logger.Error($"Error during execution : {errorMessage}", task.Exception);
