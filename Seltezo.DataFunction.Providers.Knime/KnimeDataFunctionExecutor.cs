@@ -85,8 +85,7 @@ namespace Seltezo.DataFunction.Providers.Knime
                         {
                             if (currentApp.Document != null)
                             {
-                                var panels = currentApp.Document.Pages;
-                                foreach (var page in panels)
+                                foreach (var page in currentApp.Document.Pages)
                                 {
                                     KnimeLoginPanelPresenter loginPanel = null;
                                     // Reuses an existing panel so repeated failed runs do not
@@ -112,9 +111,8 @@ namespace Seltezo.DataFunction.Providers.Knime
             }
             // Settings throws if the definition has no "path" entry.
             var path = invocation.DataFunctionDefinition.Settings["path"];
-            var jobId = string.Empty;
             Logger.Debug("Creating job for " + path);
-            jobId = _innerModel.CreateJobAndGetId(path);
+            var jobId = _innerModel.CreateJobAndGetId(path);
 
             Logger.Debug("Job created with id " + jobId);
             // An empty id means no job exists, so nothing is uploaded and there is nothing to
@@ -129,7 +127,7 @@ namespace Seltezo.DataFunction.Providers.Knime
             {
                 // Every temp file recorded here is deleted in the finally block, whether the run
                 // succeeds or fails.
-                var resultTempFiles = new List<string>();
+                var tempFiles = new List<string>();
                 var parameterAdded = false;
                 try
                 {
@@ -146,8 +144,8 @@ namespace Seltezo.DataFunction.Providers.Knime
                                 // different path, so both are tracked.
                                 var tempFileName = Path.GetTempFileName();
                                 var inputFileName = tempFileName.Replace(".tmp", ".sbdf");
-                                resultTempFiles.Add(tempFileName);
-                                resultTempFiles.Add(inputFileName);
+                                tempFiles.Add(tempFileName);
+                                tempFiles.Add(inputFileName);
                                 // The writer stream is closed before the file is reopened for
                                 // reading below, so the upload sees the complete SBDF data.
                                 using (var filestream = File.OpenWrite(inputFileName))
@@ -224,7 +222,7 @@ namespace Seltezo.DataFunction.Providers.Knime
                         {
                             // Table outputs are downloaded as SBDF by output name from this job,
                             // then read through a Spotfire data source.
-                            Spotfire.Dxp.Data.DataSource outputDataSource = new Spotfire.Dxp.Data.Import.SbdfFileDataSource(_innerModel.DownloadResource((outputParam.Name as string), jobId));
+                            Spotfire.Dxp.Data.DataSource outputDataSource = new Spotfire.Dxp.Data.Import.SbdfFileDataSource(_innerModel.DownloadResource(outputParam.Name, jobId));
     
                             var conn = outputDataSource.Connect(currentApp, DataSourcePromptMode.ChooseSettings);
                             invocation.SetOutput(outputParam.Name, conn.ExecuteQuery2());
@@ -265,7 +263,7 @@ namespace Seltezo.DataFunction.Providers.Knime
                     // a successful result.
                     try
                     {
-                        foreach (var file in resultTempFiles)
+                        foreach (var file in tempFiles)
                         {
                             if (File.Exists(file))
                             {

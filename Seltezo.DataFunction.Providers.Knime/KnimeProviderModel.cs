@@ -33,7 +33,7 @@ namespace Seltezo.DataFunction.Providers.Knime
 
         public static readonly string KnimeProviderName = "knime";
 
-        public static readonly new string ProviderLabel = "Knime";
+        public static readonly string ProviderLabel = "Knime";
 
         #endregion Static Fields and Constants
 
@@ -145,8 +145,8 @@ namespace Seltezo.DataFunction.Providers.Knime
                 // An empty path asks for the server root. Only the root's children are returned,
                 // not the root folder.
                 string workflowPath = p_rootElement != null ? p_rootElement.Path : string.Empty;
-                var workFlows = ConvertNodeToCatalogElement(_knimeClient.GetWorkflows(workflowPath));
-                catalogElements.AddRange(workFlows.Children);
+                var workflowRoot = ConvertNodeToCatalogElement(_knimeClient.GetWorkflows(workflowPath));
+                catalogElements.AddRange(workflowRoot.Children);
             }
             return catalogElements;
         }
@@ -167,10 +167,10 @@ namespace Seltezo.DataFunction.Providers.Knime
             foreach (var parameter in outputParameters)
             {
                 var parameterType = GetSpotfireParameterType(parameter.Value.Type.ToString());
-                var builtParam = new OutputParameterBuilder(parameter.Name, parameterType);
-                builtParam.Description = "Parameter " + parameter.Name + " for " + p_functionElement.Name;
+                var parameterBuilder = new OutputParameterBuilder(parameter.Name, parameterType);
+                parameterBuilder.Description = "Parameter " + parameter.Name + " for " + p_functionElement.Name;
 
-                p_functionElement.AddOutputParameters(builtParam.Build());
+                p_functionElement.AddOutputParameters(parameterBuilder.Build());
             }
         }
 
@@ -185,42 +185,42 @@ namespace Seltezo.DataFunction.Providers.Knime
                 bool isOptional = false;
                 string paramDescription = "Parameter " + parameter.Name + " for " + p_functionElement.Name;
                 string propertyType = string.Empty;
-                JObject val = parameter.Value as JObject;
+                JObject schema = parameter.Value as JObject;
 
-                if (val != null)
+                if (schema != null)
                 {
                     paramType = ParameterType.Value;
-                    JToken jToken;
-                    if (val.TryGetValue("type", out jToken))
+                    JToken typeToken;
+                    if (schema.TryGetValue("type", out typeToken))
                     {
-                        propertyType = jToken.ToString();
+                        propertyType = typeToken.ToString();
                         paramType = GetSpotfireParameterType(propertyType);
                     }
                     // The optional check runs only when a "type" is present. A blank description
                     // falls back to the generated text.
-                    isOptional = !string.IsNullOrWhiteSpace(propertyType) && GetIsOptional(val, propertyType);
+                    isOptional = !string.IsNullOrWhiteSpace(propertyType) && GetIsOptional(schema, propertyType);
 
                     JToken descriptionToken;
-                    if (val.TryGetValue("description", out descriptionToken))
+                    if (schema.TryGetValue("description", out descriptionToken))
                     {
                         paramDescription = string.IsNullOrWhiteSpace(descriptionToken.ToString()) ? paramDescription : descriptionToken.ToString();
                     }
                 }
 
-                var builtParam = new InputParameterBuilder(parameter.Name, paramType);
+                var parameterBuilder = new InputParameterBuilder(parameter.Name, paramType);
 
-                builtParam.IsOptional = isOptional;
-                builtParam.DisplayName = parameter.Name;
-                builtParam.Description = paramDescription;
+                parameterBuilder.IsOptional = isOptional;
+                parameterBuilder.DisplayName = parameter.Name;
+                parameterBuilder.Description = paramDescription;
 
                 // Only Value parameters get an allowed data type. GetSpotfireDataType throws for
                 // types it does not know.
                 if (paramType == ParameterType.Value && !string.IsNullOrWhiteSpace(propertyType))
                 {
-                    builtParam.AllowedDataTypes.Add(GetSpotfireDataType(propertyType));
+                    parameterBuilder.AllowedDataTypes.Add(GetSpotfireDataType(propertyType));
                 }
 
-                p_functionElement.AddInputParameters(builtParam.Build());
+                p_functionElement.AddInputParameters(parameterBuilder.Build());
             }
         }
 
@@ -235,8 +235,7 @@ namespace Seltezo.DataFunction.Providers.Knime
                 var defaultValueToken = p_propertyValue.GetValue("default");
                 if (defaultValueToken != null)
                 {
-                    var defaultValue= defaultValueToken.ToString();
-                    return  !string.IsNullOrWhiteSpace(defaultValue);
+                    return !string.IsNullOrWhiteSpace(defaultValueToken.ToString());
                 }
                 else
                 {
@@ -341,8 +340,7 @@ namespace Seltezo.DataFunction.Providers.Knime
         {
             if (Validate())
             {
-                JObject resultObject = _knimeClient.CreateJob(p_workflowPath);
-                return resultObject;
+                return _knimeClient.CreateJob(p_workflowPath);
             }
             else
             {
@@ -358,8 +356,7 @@ namespace Seltezo.DataFunction.Providers.Knime
                 // The timeout is read at every call, so a preference change applies to the next
                 // job.
                 var workflowTimeout = ApplicationContext.Context.GetProviderPreference<KnimeProviderPreferences>("knime").WorkflowTimeoutInSeconds;
-                JObject resultObject = _knimeClient.ExecuteJob(jobId, p_content, workflowTimeout);
-                return resultObject;
+                return _knimeClient.ExecuteJob(jobId, p_content, workflowTimeout);
             }
             else
             {
