@@ -23,12 +23,12 @@ namespace Seltezo.DataFunction.TypeIdentifiers
 
 		public static CustomTypeIdentifier RegisterDataFunctionExecutorTypeIdentifier(string p_providerName)
 		{
-			BaseProviderDataFunctionExecutor executorFactory = ApplicationContext.Context.GetProviderExportedValue<BaseProviderDataFunctionExecutor>(p_providerName);
+			BaseProviderDataFunctionExecutor executor = ApplicationContext.Context.GetProviderExportedValue<BaseProviderDataFunctionExecutor>(p_providerName);
 
 			// Dictionary.Add throws if the provider is already registered, so callers go through
 			// the Get method, which checks first. The identifier name is the executor's full type
 			// name.
-			DataFunctionExecutorsTypeIdentifiers.Add(p_providerName, CustomTypeIdentifiers.CreateTypeIdentifier($"{executorFactory.GetType().FullName.ToString()}", $"{executorFactory.ProviderLabel} DataFunction Executor", $"Execute a {executorFactory.ProviderLabel} as Spotfire DataFunction"));
+			DataFunctionExecutorsTypeIdentifiers.Add(p_providerName, CustomTypeIdentifiers.CreateTypeIdentifier(executor.GetType().FullName, $"{executor.ProviderLabel} DataFunction Executor", $"Execute a {executor.ProviderLabel} as Spotfire DataFunction"));
 			return DataFunctionExecutorsTypeIdentifiers[p_providerName];
 		}
 

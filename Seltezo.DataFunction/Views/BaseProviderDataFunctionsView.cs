@@ -20,10 +20,10 @@ namespace Seltezo.DataFunction.Views
         /// InitializeComponent and DataFunctionsTreeView must be set before Presenter, because the
         /// setter subscribes and starts LoadCatalog. OnLoad calls LoadCatalog again.
         /// </summary>
-        public BaseProviderDataFunctionsView(string p_Label, ProviderViewPresenter p_presenter)
+        public BaseProviderDataFunctionsView(string p_label, ProviderViewPresenter p_presenter)
         {
             InitializeComponent();
-            ProviderLabel = p_Label;
+            ProviderLabel = p_label;
             DataFunctionsTreeView = trvDataFunctions;
             Presenter = p_presenter;
             // event subscription

@@ -808,8 +808,6 @@ namespace Seltezo.DataFunction.Views
         protected System.Windows.Forms.TabPage tbOutputParameters;
         private System.Windows.Forms.TableLayoutPanel pnlMain;
         private System.Windows.Forms.DataGridView gvInputParameters;
-        private System.Windows.Forms.DataGridViewTextBoxColumn nameDataGridViewTextBoxColumn;
-        private System.Windows.Forms.DataGridViewTextBoxColumn parameterTypeDataGridViewTextBoxColumn;
         private System.Windows.Forms.BindingSource inputParametersDataSource;
         private System.Windows.Forms.DataGridView gvOutputParameters;
         private System.Windows.Forms.BindingSource outputParametersDataSource;

@@ -125,9 +125,9 @@ namespace Seltezo.DataFunction.Views
 						hasBeenCancelled = editDataFunctionView.ShowDialog() != DialogResult.OK;
 					}
 				}
-				catch (Exception E)
+				catch (Exception ex)
 				{
-					Logger.Error("Error on editing.", E);
+					Logger.Error("Error on editing.", ex);
 				}
 				finally
 				{

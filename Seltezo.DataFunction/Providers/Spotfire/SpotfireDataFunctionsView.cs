@@ -76,7 +76,7 @@ namespace Seltezo.DataFunction.Providers.Spotfire
 			else
 			{
 				EventHandler onloadrender = null;
-				onloadrender = (EventHandler)((p_sender, p_args) => { HandleCreated -= onloadrender; Invoke(initTree); });
+				onloadrender = (p_sender, p_args) => { HandleCreated -= onloadrender; Invoke(initTree); };
 				HandleCreated += onloadrender;
 			}
 		}
@@ -86,16 +86,16 @@ namespace Seltezo.DataFunction.Providers.Spotfire
 			IEnumerable<ProviderFunctionCatalogElement> providerFunctions = GetAllFunctions();
 			List<CatalogElement> catalogElements = new List<CatalogElement>();
 
-			Dictionary<string, FolderCatalogElement> folderPath = new Dictionary<string, FolderCatalogElement>();
+			Dictionary<string, FolderCatalogElement> foldersByPath = new Dictionary<string, FolderCatalogElement>();
 			// The group captures the last segment after the final '/', which is the function's own
 			// name.
-			System.Text.RegularExpressions.Regex re = new System.Text.RegularExpressions.Regex("^.*/(?'providerName'.+)$");
+			System.Text.RegularExpressions.Regex re = new System.Text.RegularExpressions.Regex("^.*/(?'functionName'.+)$");
 			foreach (ProviderFunctionCatalogElement p in providerFunctions)
 			{
 				// This removes the last segment from the end of the path and splits the rest. For
 				// example, "/Lib/Sub/func" becomes "/Lib/Sub/" and then ["", "Lib", "Sub", ""].
 				// Empty parts are skipped below.
-				string[] allPathParts = new System.Text.RegularExpressions.Regex(System.Text.RegularExpressions.Regex.Escape(re.Match(p.Path).Groups["providerName"].Value) + "$").Replace(p.Path, string.Empty).Split('/');
+				string[] allPathParts = new System.Text.RegularExpressions.Regex(System.Text.RegularExpressions.Regex.Escape(re.Match(p.Path).Groups["functionName"].Value) + "$").Replace(p.Path, string.Empty).Split('/');
 				FolderCatalogElement currentFolder = null;
 				// Keys start with "/" and each part adds "/" plus the part. "Lib" then "Sub" gives
 				// keys "//Lib" and "//Lib/Sub". Functions with the same prefix share those
@@ -107,11 +107,11 @@ namespace Seltezo.DataFunction.Providers.Spotfire
 					if (!string.IsNullOrWhiteSpace(s))
 					{
 						currentPathPart = currentPathPart + '/' + s;
-						FolderCatalogElement subPath;
-						if (!folderPath.TryGetValue(currentPathPart, out subPath))
+						FolderCatalogElement folder;
+						if (!foldersByPath.TryGetValue(currentPathPart, out folder))
 						{
 							FolderCatalogElement f = new FolderCatalogElement(currentPathPart, p.ProviderName);
-							folderPath.Add(currentPathPart, f);
+							foldersByPath.Add(currentPathPart, f);
 							if (currentFolder != null)
 							{
 								currentFolder.AddChildren(new List<CatalogElement>() { f });
@@ -121,9 +121,9 @@ namespace Seltezo.DataFunction.Providers.Spotfire
 								catalogElements.Add(f);
 							}
 
-							subPath = f;
+							folder = f;
 						}
-						currentFolder = subPath;
+						currentFolder = folder;
 					}
 				}
 				// Functions with no folder part go at the top level.

@@ -202,9 +202,9 @@ namespace Seltezo.DataFunction.Providers.Spotfire
                 string providerName = p_dfDefinition.Settings.ContainsKey("providerName") ? p_dfDefinition.Settings["providerName"] : TypeIdentifiersFactory.GetProviderNameFromExecutorTypeIdentifier(p_dfDefinition.ServiceType);
                 // Removes the trailing "/DisplayName" to get the parent folder, e.g. "/A/B/Func"
                 // with display name "Func" gives "/A/B".
-                var r = new Regex("/" + Regex.Escape(p_dfDefinition.DisplayName) + "$");
+                var trailingDisplayName = new Regex("/" + Regex.Escape(p_dfDefinition.DisplayName) + "$");
 
-                string libraryPath = r.Replace(libraryItem.Path, string.Empty);
+                string libraryPath = trailingDisplayName.Replace(libraryItem.Path, string.Empty);
 
 
                 // A data function saved without a provider path, e.g. by another tool, keeps its
@@ -307,7 +307,7 @@ namespace Seltezo.DataFunction.Providers.Spotfire
 
 
             LibraryItem libraryItem;
-            if (libraryManager.TryGetItem(path, LibraryItemType.DataFunction, out libraryItem) == true)
+            if (libraryManager.TryGetItem(path, LibraryItemType.DataFunction, out libraryItem))
             {
                 libraryManager.Delete(libraryItem);
             }
