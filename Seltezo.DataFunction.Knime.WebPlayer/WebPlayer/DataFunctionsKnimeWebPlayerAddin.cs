@@ -18,7 +18,7 @@ namespace Seltezo.DataFunction.WebPlayer
     {
         private static readonly ILog _logger = LogManager.GetLogger(typeof(DataFunctionsKnimeWebPlayerAddin));
 
-        #region Construtor
+        #region Constructor
 
         /// <summary>
         /// Default constructor.
